@@ -1,0 +1,21 @@
+using UnityEngine;
+using LantaVio;
+using IxmetorServer.Message;
+using Core;
+using LantaVio.Table;
+using Config;
+
+/// <summary>
+/// Empty placeholder component.
+/// </summary>
+public class CheckNetStatus : MonoBehaviour
+{
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}
