@@ -195,7 +195,7 @@ public class ARScene : SceneBase
 					{
 						// If an array item is not an object, the cast gives null and the Property
 						// call below throws.
-						orna = orlist.GetItem (i) as JObject;
+						orna = orlist [i] as JObject;
 						for(int j=201;j<212;j++)
 						{
 							if(orna.Property(j.ToString()) != null && orna[j.ToString()].ToString()!="-1"&& orna[j.ToString()].ToString()!="0"&&orna[j.ToString()].ToString()!=string.Empty&& int.TryParse(orna[j.ToString()].ToString(),out partid)&&partid>0)

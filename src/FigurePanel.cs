@@ -985,7 +985,7 @@ public class FigurePanel : PanelBase
         UISprite tip = FindSubObject<UISprite>(mTip);
         tip.gameObject.SetActive(false);
         // The save reply is fed to the local message handler, with Firstlist as its payload.
-        SingletonObject<MessageMng>.Instance.OnMessageRecieved("{\"RepSavePlayerModel\": "+SingletonObject<RoleDataMng>.Instance.Firstlist.ToString());
+        SingletonObject<MessageMng>.Instance.OnMessageRecieved("{\"RepSavePlayerModel\": "+SingletonObject<RoleDataMng>.Instance.Firstlist.ToString()+"}");
         // toScene 0 returns to MainPanel; 1 and 2 open the user center with the matching argument.
         if (toScene == 0)
         {

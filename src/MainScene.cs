@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Vuforia;
+using LantaVio;
 using LantaVio.Core;
 using LantaVio.Table;
 using LantaVio.Message;
@@ -35,9 +36,9 @@ public class MainScene : SceneBase {
     void Start() {
 
         Singleton<UIControl>.Instance.Init();
-        Singleton<UIControl>.Instance.LoadPanel("MainPanel", "MainPanel",onPanelLoaded: null);
-        Singleton<UIControl>.Instance.LoadPanel("FigurePanel", "FigurePanel",onPanelLoaded: null);
-        Singleton<UIControl>.Instance.LoadPanel("PicturePanel", "PicturePanel", onPanelLoaded: null);
+        Singleton<UIControl>.Instance.LoadPanel("MainPanel", "MainPanel");
+        Singleton<UIControl>.Instance.LoadPanel("FigurePanel", "FigurePanel");
+        Singleton<UIControl>.Instance.LoadPanel("PicturePanel", "PicturePanel");
         Singleton<UIControl>.Instance.HideAllPanel(true);
 
 
@@ -184,7 +185,7 @@ public class MainScene : SceneBase {
                 jornament_ = JArray.Parse(obj["ornament"].ToString());
 
                 for (int j = 0; j < jornament_.Count; j++) {
-                    jornament = jornament_.GetItem(j) as JObject;
+                    jornament = jornament_[j] as JObject;
                     // Keys run from 201 up to 211 inclusive, the same range Check writes, so both
                     // sides must change together.
                     for (int i = 201; i < 212; i++) {
@@ -617,7 +618,7 @@ public class MainScene : SceneBase {
                 JArray jornament_ = new JArray();
                 jornament_ = JArray.Parse(obj["ornament"].ToString());
                 for (int j = 0; j < jornament_.Count; j++) {
-                    jornament = jornament_.GetItem(j) as JObject;
+                    jornament = jornament_[j] as JObject;
                     for (int i = 201; i < 212; i++) {
                         if (jornament.Property(i.ToString()) != null) {
                             if (jornament[i.ToString()].ToString() != "-1" && jornament[i.ToString()].ToString() != "0" && jornament[i.ToString()].ToString() != string.Empty && int.TryParse(jornament[i.ToString()].ToString(), out resId) && resId > 0) {
@@ -775,7 +776,7 @@ public class MainScene : SceneBase {
                 JArray jornament_ = new JArray();
                 jornament_ = JArray.Parse(obj["ornament"].ToString());
                 for (int j = 0; j < jornament_.Count; j++) {
-                    jornament = jornament_.GetItem(j) as JObject;
+                    jornament = jornament_[j] as JObject;
                     for (int i = 201; i < 212; i++) {
                         if (jornament.Property(i.ToString()) != null) {
                             if (jornament[i.ToString()].ToString() != "-1" && jornament[i.ToString()].ToString() != "0" && jornament[i.ToString()].ToString() != string.Empty && int.TryParse(jornament[i.ToString()].ToString(), out resId) && resId > 0) {

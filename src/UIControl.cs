@@ -80,7 +80,7 @@ public class UIControl : Singleton<UIControl>
     /// component type and the key. For example, "SelectPanel" loads persistentDataPath/selectpanel
     /// and adds a SelectPanel component.
     /// </summary>
-    public void LoadPanel(string prefabPath, string panelName, Transform parentObj, float zValue, bool localCreate = false)
+    public void LoadPanel(string prefabPath, string panelName, Transform parentObj = null, float zValue = 0.0f, bool localCreate = false)
     {
         Debug.Log("panelName is : " + panelName);
         try

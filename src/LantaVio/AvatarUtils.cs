@@ -267,7 +267,7 @@ namespace LantaVio {
         /// Order matters: clashing items are removed first, which also frees the partPos slot when
         /// it clashes with itself, and only then is the new item added to equips.
         /// </summary>
-        public static void SetAvatar(GameObject goBodyRoot, GameObject goAvatarPart, int resId, int partPos, string[] meshName, int[] partsIndex)
+        public static void SetAvatar(GameObject goBodyRoot, GameObject goAvatarPart, int resId, int partPos, string[] meshName = null, int[] partsIndex = null)
         {
             //先删除冲突的装备
             try {

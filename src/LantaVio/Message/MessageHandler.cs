@@ -678,7 +678,7 @@ namespace LantaVio.Message
 
                 for (int j = 0; j < jArr.Count; j++)
                 {
-                    jobj = jArr.GetItem(j) as JObject;
+                    jobj = jArr[j] as JObject;
                     for (int i = 201; i < 212; i++)
                     {
                         // Here a slot holding -1, 0 or empty is skipped and the scan goes on to
