@@ -1,0 +1,70 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One engine for the whole run, driven as the host drives it: the launch runs once on a fresh
+/// persistent folder; the messages the game sends to the app and the engine's log are recorded.
+/// </summary>
+public static class Game
+{
+    public static readonly List<string> Sent = new List<string>();
+    public static readonly StringWriter Log = new StringWriter();
+    public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+    static Game()
+    {
+        Console.SetError(Log);
+        EngineHost.PersistentDataPath = DataPath;
+        // A tutorial record the launch must read; no resources are there yet.
+        File.WriteAllText(Path.Combine(DataPath, "TeachConfig.json"), "{\"mFirstBubble\": true}");
+        EngineHost.CurrentActivity = (method, args) =>
+        {
+            if (method == "onMessageRecieved")
+            {
+                Sent.Add(args[0] + " " + args[1]);
+            }
+        };
+        EngineHost.LoadLevel("LaunchScene");
+        EngineHost.RunSeconds(10);
+    }
+
+    /// <summary>Makes sure the launch has run.</summary>
+    public static void Launch()
+    {
+    }
+
+    /// <summary>What the engine logged while the action ran.</summary>
+    public static string LogOf(Action action)
+    {
+        int start = Log.GetStringBuilder().Length;
+        action();
+        return Log.GetStringBuilder().ToString(start, Log.GetStringBuilder().Length - start);
+    }
+
+    /// <summary>Sends a message as the native app does (UnitySendMessage to the MessageMng object).</summary>
+    public static void Receive(string name, string json)
+    {
+        GameObject.Find("MessageMng").transform.SendMessage("OnMessageRecieved", "{\"" + name + "\": " + json + "}");
+        EngineHost.RunSeconds(2);
+    }
+
+    /// <summary>Runs a coroutine on a scene object to its end.</summary>
+    public static void Run(IEnumerator routine)
+    {
+        GameObject runner = new GameObject("TestRunner");
+        runner.AddComponent<LoadMainScene>().StartCoroutine(routine);
+        EngineHost.RunSeconds(5);
+        UnityEngine.Object.Destroy(runner);
+    }
+
+    public static string ServerPath(string name)
+    {
+        return Path.Combine(EngineHost.ProjectPath, "Assets", "AssetBundles", name);
+    }
+}
