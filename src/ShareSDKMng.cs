@@ -18,7 +18,6 @@ public class ShareSDKMng : SingletonObject<ShareSDKMng>
         if (mShareSDK == null)
         {
             mShareSDK = gameObject.AddComponent<ShareSDK>();
-            mShareSDK.shareHandler = OnShareResult;
         }
         ShareContent content = new ShareContent();
         content.ShareType = shareType;
@@ -27,10 +26,5 @@ public class ShareSDKMng : SingletonObject<ShareSDKMng>
         content.Title = title;
         content.Text = text;
         mShareSDK.ShareContent(platform, content);
-    }
-
-    private void OnShareResult(int reqID, ResponseState state, PlatformType type)
-    {
-        LogManager.Log("Share #" + reqID + " to " + type + ": " + state, state == ResponseState.Fail ? LogType.Error : LogType.Normal);
     }
 }
