@@ -318,7 +318,6 @@ namespace UnityEngine
         public bool isDone { get { return true; } }
         public float progress { get { return 1f; } }
         public Texture2D texture { get { return new Texture2D(2, 2, TextureFormat.RGB24, false); } }
-        internal string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
 
         public AssetBundle assetBundle
         {
