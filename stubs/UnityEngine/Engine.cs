@@ -263,7 +263,6 @@ namespace UnityEngine
             endOfFrame = false;
             Time.deltaTime = 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
             time += Time.deltaTime;
-            Time.time = (float)time;
             try
             {
                 while (levels.Count > 0)

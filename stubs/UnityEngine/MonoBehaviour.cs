@@ -26,7 +26,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.routine == routine); }
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.method == methodName); }
         public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
-        internal void Invoke(string methodName, float time) { Engine.AddInvoke(this, methodName, time, -1f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.AddInvoke(this, methodName, time, repeatRate); }
         public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
     }

@@ -238,9 +238,6 @@ namespace UnityEngine
             }
         }
 
-        internal int childCount { get { return children.Count; } }
-        internal Transform GetChild(int index) { return children[index]; }
-
         internal Transform FindStep(string childName, bool activeOnly)
         {
             foreach (Transform c in children) if (c.go.name == childName && (!activeOnly || c.go.activeFlag)) return c;

@@ -26,7 +26,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; } = 1f / 30f;
-        internal static float time { get; set; }
     }
 
     public static class Screen
