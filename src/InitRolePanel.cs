@@ -67,9 +67,7 @@ public class InitRolePanel : PanelBase
     private List<Transform> EquippedList = new List<Transform>();
 
     /// <summary>
-    /// Maps part type to the equipped Res id, 0 meaning none. Static, so it outlives this panel;
-    /// Init uses Add for key 14, which throws if Init runs twice without the dictionary being
-    /// cleared.
+    /// Maps part type to the equipped Res id, 0 meaning none. Static, so it outlives this panel.
     /// </summary>
     public static Dictionary<int, int> hasClickedDic = new Dictionary<int, int>();
 
@@ -108,12 +106,12 @@ public class InitRolePanel : PanelBase
 			// matches the first id in InitHairList.
 			if (((LoginScene)SceneBase.Instance).sex == 1)
 			{
-				hasClickedDic.Add(14, 90);
+				hasClickedDic[14] = 90;
 				PlayerPrefs.SetInt("90", 1);
 			}
 			else
 			{
-				hasClickedDic.Add(14, 134);
+				hasClickedDic[14] = 134;
 				PlayerPrefs.SetInt("134", 1);
 			}
 			UIButton uiButton = base.AddSubObject<UIButton>("TeachButton");

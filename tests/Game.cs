@@ -17,6 +17,9 @@ public static class Game
     public static readonly StringWriter Log = new StringWriter();
     public static readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
+    /// <summary>UpdateGamePanel's file count when the launch ended (later scenes hide or unload the panel).</summary>
+    public static readonly string LaunchCount;
+
     static Game()
     {
         Console.SetError(Log);
@@ -32,6 +35,7 @@ public static class Game
         };
         EngineHost.LoadLevel("LaunchScene");
         EngineHost.RunSeconds(10);
+        LaunchCount = GameObject.Find("UI Root/Camera/UpdateGamePanel/GameObjDown/LabelCount").GetComponent<UILabel>().text;
     }
 
     /// <summary>Makes sure the launch has run.</summary>
@@ -52,6 +56,22 @@ public static class Game
     {
         GameObject.Find("MessageMng").transform.SendMessage("OnMessageRecieved", "{\"" + name + "\": " + json + "}");
         EngineHost.RunSeconds(2);
+    }
+
+    /// <summary>A tap on the widget at path, as the host's click does; then that much game time passes.</summary>
+    public static void Click(string path, float seconds = 2)
+    {
+        GameObject target = GameObject.Find(path);
+        Assert.True(target != null, "nothing to click at " + path);
+        UIEventListener.Get(target).onClick(target);
+        EngineHost.RunSeconds(seconds);
+    }
+
+    /// <summary>The payload of the last message of that name sent to the app, or null.</summary>
+    public static string LastSent(string name)
+    {
+        string found = Sent.FindLast(m => m.StartsWith(name + " "));
+        return found == null ? null : found.Substring(name.Length + 1);
     }
 
     /// <summary>Runs a coroutine on a scene object to its end.</summary>

@@ -14,9 +14,19 @@ public class LaunchTests
         return XDocument.Load(Game.ServerPath("PersistentRes.xml")).Root.Elements().Select(e => (string)e.Attribute("Name")).ToList();
     }
 
+    /// <summary>The update step shows on UpdateGamePanel when it is loaded; later scenes hide or unload it.</summary>
+    private static UpdateGamePanel Panel()
+    {
+        if (UIControl.Instance.GetPanel("UpdateGamePanel") == null)
+        {
+            UIControl.Instance.LoadPanel("UpdateGamePanel", "UpdateGamePanel", null, 0, true);
+        }
+        return UIControl.Instance.GetPanel<UpdateGamePanel>("UpdateGamePanel");
+    }
+
     private static string CountLabel()
     {
-        return GameObject.Find("UI Root/Camera/UpdateGamePanel").transform.Find("GameObjDown/LabelCount").GetComponent<UILabel>().text;
+        return Panel().transform.Find("GameObjDown/LabelCount").GetComponent<UILabel>().text;
     }
 
     [Fact]
@@ -32,7 +42,7 @@ public class LaunchTests
             Assert.Equal(File.ReadAllBytes(Game.ServerPath(name)), File.ReadAllBytes(Path.Combine(Game.DataPath, name)));
         }
         int counted = files.Count(name => !name.Contains(".manifest"));
-        Assert.Equal(counted + "/" + counted, CountLabel());
+        Assert.Equal(counted + "/" + counted, Game.LaunchCount);
         Assert.True(TablePool.Instance.HasBuilt);
         Assert.NotNull(TablePool.Instance.GetDataByKey<Res>(10000));
         Assert.True(TablePool.Instance.GetPoolSize(typeof(Clash)) > 0);
@@ -44,6 +54,7 @@ public class LaunchTests
     public void UpdateStepDownloadsOnlyWhatIsNewer()
     {
         Game.Launch();
+        Panel();
         List<string> files = ListedFiles();
         foreach (string name in files)
         {
@@ -70,7 +81,7 @@ public class LaunchTests
     public void UpdatePanelNeverCountsManifests()
     {
         Game.Launch();
-        UpdateGamePanel panel = UIControl.Instance.GetPanel<UpdateGamePanel>("UpdateGamePanel");
+        UpdateGamePanel panel = Panel();
         panel.setDowingRes(new List<string> { "a", "a.manifest", "b", "b.manifest", "c", "c.manifest" });
         Assert.Equal("0/3", CountLabel());
         panel.removeResourceFinished("a.manifest");

@@ -283,9 +283,12 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>The data is read at once; the download counts as done DownloadFrames frames later, with progress rising to 1.</summary>
     public class WWW
     {
+        private const int DownloadFrames = 2;
         private static readonly HttpClient http = new HttpClient();
+        private readonly int startFrame = Engine.frame;
         private AssetBundle bundle;
 
         public WWW(string url)
@@ -315,8 +318,8 @@ namespace UnityEngine
         internal string url;
         public string error { get; private set; }
         public byte[] bytes { get; private set; }
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
+        public bool isDone { get { return Engine.frame - startFrame >= DownloadFrames; } }
+        public float progress { get { return Math.Min(1f, (Engine.frame - startFrame) / (float)DownloadFrames); } }
         public Texture2D texture { get { return new Texture2D(2, 2, TextureFormat.RGB24, false); } }
 
         public AssetBundle assetBundle
