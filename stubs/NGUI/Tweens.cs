@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A tween moves its factor from 0 (from) to 1 (to), or back, by Time.deltaTime / duration per frame once
-/// played; at the end it disables itself and runs onFinished. (Stand-in: an enabled tween that was never
-/// played stays where it is.)
+/// A tween moves its factor from 0 (from) to 1 (to), or back, by Time.deltaTime / duration per frame while
+/// enabled (a new one plays forward, as NGUI's do); at the end it disables itself and runs onFinished.
 /// </summary>
 public abstract class UITweener : MonoBehaviour
 {
@@ -13,7 +12,7 @@ public abstract class UITweener : MonoBehaviour
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	float mFactor;
-	int mDirection; // 1 forward, -1 reverse, 0 not playing
+	int mDirection = 1; // 1 forward, -1 reverse, 0 finished
 
 	public void Play() { Play(true); }
 	public void PlayForward() { Play(true); }
