@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -81,6 +82,14 @@ public static class Game
         runner.AddComponent<LoadMainScene>().StartCoroutine(routine);
         EngineHost.RunSeconds(5);
         UnityEngine.Object.Destroy(runner);
+    }
+
+    /// <summary>The value the role's Animator parameter was last set to (the stand-in records them), or null.</summary>
+    public static object AnimatorParameter(GameObject role, string name)
+    {
+        FieldInfo field = typeof(Animator).GetField("parameters", BindingFlags.Instance | BindingFlags.NonPublic);
+        object value;
+        return ((Dictionary<string, object>)field.GetValue(role.GetComponent<Animator>())).TryGetValue(name, out value) ? value : null;
     }
 
     public static string ServerPath(string name)
