@@ -61,8 +61,8 @@ public class FriendPanel : PanelBase
     /// </summary>
     private Dictionary<int, int> mEquipmentDic = new Dictionary<int, int>();
     /// <summary>
-    /// pointlist is read by the accessory label click handler, which indexes it by resId. Nothing
-    /// in this class adds to it, so the entries must already be there by then.
+    /// pointlist is read by the accessory label click handler, which indexes it by resId; it holds
+    /// each accessory's cid row, whose toggle the tap switches on.
     /// </summary>
     private Dictionary<int, GameObject> pointlist = new Dictionary<int, GameObject>();
 
@@ -296,12 +296,13 @@ public class FriendPanel : PanelBase
         {
             goNum = NGUITools.AddChild(grid_teach.gameObject);
             NGUITools.SetActive(goNum, true);
-            UILabel label_teach = goNum.GetComponent<UILabel>();
+            UILabel label_teach = goNum.AddComponent<UILabel>();
+            pointlist[resId] = goNum.AddComponent<UIToggle>().gameObject;
             label_teach.text = mEquipmentDic[resId].ToString();
 
             go = NGUITools.AddChild(grid.gameObject);
             NGUITools.SetActive(go, true);
-            UILabel label = go.GetComponent<UILabel>();
+            UILabel label = go.AddComponent<UILabel>();
             go.name = resId.ToString();
 
             _res = Singleton<TablePool>.Instance.GetDataByKey<Res>(resId); ;

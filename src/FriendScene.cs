@@ -34,9 +34,10 @@ public class FriendScene : SceneBase
         {
             panel.InitParts(parts);
         }
-        // panel is null-checked for InitParts, but then Show is called unconditionally.
-        StartCoroutine(LoadFriendRole(resId,parts,iconPath,is3D,sex));
+        // panel is null-checked for InitParts, but then Show is called unconditionally. It is shown
+        // before the load starts, whose AddSpin finds the spin and icon only on an active panel.
         panel.Show(true);
+        StartCoroutine(LoadFriendRole(resId,parts,iconPath,is3D,sex));
     }
     
     public System.Collections.IEnumerator LoadFriendRole(int resId, int[] parts, string iconPath, bool is3D, string sex)
