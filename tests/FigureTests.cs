@@ -21,12 +21,6 @@ public class FigureTests
         return scene;
     }
 
-    private static string TagState(string item)
-    {
-        UISprite tag = GameObject.Find(Grid + item + "/Tag").GetComponent<UISprite>();
-        return tag.enabled ? tag.spriteName : "seen";
-    }
-
     /// <summary>A changed hair, OkBtn, then the pose's animation event TakePhoto and the photo's run.</summary>
     private static MainScene SaveWithPhoto()
     {
@@ -49,7 +43,7 @@ public class FigureTests
         EngineHost.RunSeconds(1);
 
         Game.Click(Fig + "Part/HairBtn");
-        Assert.Equal("已装备标记", TagState("79"));
+        Assert.Equal("已装备标记", Game.TagState(Grid + "79"));
         Assert.Equal("icon90_2", GameObject.Find(Grid + "90/Icon2").GetComponent<UITexture>().mainTexture.name);
         Assert.Equal("马尾\n新手系列·她", GameObject.Find(Fig + "Intro/Title").GetComponent<UILabel>().text);
         Game.Click(Grid + "90");
@@ -156,17 +150,17 @@ public class FigureTests
         PlayerPrefs.DeleteAll();
         OpenEditor(Boy, "[{\"elementType\":102,\"elementId\":131},{\"elementType\":102,\"elementId\":92}]");
         Game.Click(Fig + "Part/DressBtn");
-        Assert.Equal(new[] { "N标记", "N标记", "已装备标记" }, new[] { TagState("131"), TagState("92"), TagState("129") });
+        Assert.Equal(new[] { "N标记", "N标记", "已装备标记" }, new[] { Game.TagState(Grid + "131"), Game.TagState(Grid + "92"), Game.TagState(Grid + "129") });
         Game.Click(Grid + "129");
         Assert.True(AvatarUtils.HasEquip(129));
-        Assert.Equal("已装备标记", TagState("129"));
+        Assert.Equal("已装备标记", Game.TagState(Grid + "129"));
 
         Game.Click(Grid + "92");
-        Assert.Equal(new[] { "N标记", "已装备标记", "seen" }, new[] { TagState("131"), TagState("92"), TagState("129") });
+        Assert.Equal(new[] { "N标记", "已装备标记", "seen" }, new[] { Game.TagState(Grid + "131"), Game.TagState(Grid + "92"), Game.TagState(Grid + "129") });
         Assert.False(AvatarUtils.HasEquip(129));
         Game.Click(Grid + "92");
         Game.Click(Fig + "Part/DressBtn");
-        Assert.Equal(new[] { "N标记", "seen", "seen" }, new[] { TagState("131"), TagState("92"), TagState("129") });
+        Assert.Equal(new[] { "N标记", "seen", "seen" }, new[] { Game.TagState(Grid + "131"), Game.TagState(Grid + "92"), Game.TagState(Grid + "129") });
     }
 
     [Fact]

@@ -75,6 +75,19 @@ public static class Game
         return found == null ? null : found.Substring(name.Length + 1);
     }
 
+    /// <summary>How many messages of that name have been sent to the app.</summary>
+    public static int CountSent(string name)
+    {
+        return Sent.FindAll(m => m.StartsWith(name + " ")).Count;
+    }
+
+    /// <summary>An item row's tag: its sprite while shown, else "seen" (the rule InitRolePanel and FigurePanel share).</summary>
+    public static string TagState(string itemPath)
+    {
+        UISprite tag = GameObject.Find(itemPath + "/Tag").GetComponent<UISprite>();
+        return tag.enabled ? tag.spriteName : "seen";
+    }
+
     /// <summary>Runs a coroutine on a scene object to its end.</summary>
     public static void Run(IEnumerator routine)
     {

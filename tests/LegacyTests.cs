@@ -1,4 +1,3 @@
-using System.Reflection;
 using LantaVio.Core;
 using LantaVio.Message;
 using Newtonsoft.Json.Linq;
@@ -24,11 +23,6 @@ public class LegacyTests
     private static string MaterialOf(GameObject body, string mesh)
     {
         return body.transform.Find(mesh).GetComponent<SkinnedMeshRenderer>().sharedMaterial.name;
-    }
-
-    private static int SaveCount()
-    {
-        return Game.Sent.FindAll(m => m.StartsWith("ReqSavePlayerModel ")).Count;
     }
 
     [Fact]
@@ -80,11 +74,11 @@ public class LegacyTests
         FigureScene scene = Object.FindObjectOfType<FigureScene>();
         scene.CreatePlayer(JObject.Parse("{\"roleSex\":\"0\",\"hair\":11001,\"shoe\":-1,\"clothes\":12001}"));
         EngineHost.RunSeconds(2);
-        int saves = SaveCount();
+        int saves = Game.CountSent("ReqSavePlayerModel");
         scene.Check();
         scene.RoleCreat();
         Assert.False(scene.ischange);
-        Assert.Equal(saves, SaveCount());
+        Assert.Equal(saves, Game.CountSent("ReqSavePlayerModel"));
 
         // Hair 134 has no bundle where the re-dress looks: the loading stops, the cloth stays on
         // and the old outfit is still the one compared.
@@ -139,9 +133,7 @@ public class LegacyTests
         }
 
         Game.Click("UI Root/Camera/InteractivePanel/AnimBtn", 0.1f);
-        Animator animator = GameObject.Find("girl(Clone)").GetComponent<Animator>();
-        object parameters = typeof(Animator).GetField("parameters", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(animator);
-        Assert.InRange((int)((System.Collections.Generic.Dictionary<string, object>)parameters)["show"], 1, 5);
+        Assert.InRange((int)Game.AnimatorParameter(GameObject.Find("girl(Clone)"), "show"), 1, 5);
         Assert.Contains("OnCLickSceneBtn", Game.LogOf(() => Game.Click("UI Root/Camera/InteractivePanel/SceneBtn")));
     }
 

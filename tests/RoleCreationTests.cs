@@ -33,16 +33,6 @@ public class RoleCreationTests
         return Object.FindObjectOfType<LoginScene>();
     }
 
-    private static UISprite Tag(string item)
-    {
-        return GameObject.Find(Grid + item + "/Tag").GetComponent<UISprite>();
-    }
-
-    private static string TagState(string item)
-    {
-        return Tag(item).enabled ? Tag(item).spriteName : "seen";
-    }
-
     [Fact]
     public void NewRoleIsChosenDressedAndSaved()
     {
@@ -121,14 +111,14 @@ public class RoleCreationTests
         GameObject body = GameObject.Find("boy(Clone)");
 
         Game.Click(Init + "Part/HairBtn");
-        Assert.Equal("已装备标记", TagState("hair_00_134"));
-        Assert.Equal("N标记", TagState("hair_01_127"));
+        Assert.Equal("已装备标记", Game.TagState(Grid + "hair_00_134"));
+        Assert.Equal("N标记", Game.TagState(Grid + "hair_01_127"));
         Game.Click(Grid + "hair_00_134");
         Assert.Equal(134, AvatarUtils.equips[14].resId);
         Game.Click(Grid + "hair_01_127");
         Assert.Equal(127, AvatarUtils.equips[14].resId);
-        Assert.Equal("seen", TagState("hair_00_134"));
-        Assert.Equal("已装备标记", TagState("hair_01_127"));
+        Assert.Equal("seen", Game.TagState(Grid + "hair_00_134"));
+        Assert.Equal("已装备标记", Game.TagState(Grid + "hair_01_127"));
 
         Game.Click(Init + "Part/ShoesBtn");
         Game.Click(Grid + "shoes_00_128");
@@ -136,8 +126,8 @@ public class RoleCreationTests
         Game.Click(Grid + "shoes_00_128");
         Assert.False(AvatarUtils.HasEquip(128));
         Assert.True(body.transform.Find("foot").gameObject.activeSelf);
-        Assert.Equal("seen", TagState("shoes_00_128"));
-        Assert.Equal("N标记", TagState("shoes_01_133"));
+        Assert.Equal("seen", Game.TagState(Grid + "shoes_00_128"));
+        Assert.Equal("N标记", Game.TagState(Grid + "shoes_01_133"));
         Assert.Equal(127, AvatarUtils.equips[14].resId);
     }
 

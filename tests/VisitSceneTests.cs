@@ -21,11 +21,6 @@ public class VisitSceneTests
         return GameObject.Find(renderer).GetComponent<MeshRenderer>().enabled;
     }
 
-    private static int CountSent(string name)
-    {
-        return Game.Sent.FindAll(m => m.StartsWith(name + " ")).Count;
-    }
-
     [Fact]
     public void FriendSceneBuildsTheFriendAndShowsTheirItems()
     {
@@ -66,10 +61,10 @@ public class VisitSceneTests
         Game.Click(Panel + "Intro/DescBtn");
         Assert.Equal("3", Game.LastSent("ReqReadConomic"));
 
-        int backs = CountSent("ReqEnterScene");
+        int backs = Game.CountSent("ReqEnterScene");
         Game.Click(Panel + "BackBtn");
         Game.Click(Panel + "BackBtn");
-        Assert.Equal(backs + 1, CountSent("ReqEnterScene"));
+        Assert.Equal(backs + 1, Game.CountSent("ReqEnterScene"));
         Assert.Equal("4", Game.LastSent("ReqEnterScene"));
     }
 
