@@ -36,21 +36,20 @@ public class DownloadMng : SingletonObject<DownloadMng>
         string assetName = AvatarUtils.GetAssetNameFromPath(path);
 
         // The WWW is stored before the yield, so a second request for the same path during the
-        // download takes the else branch and reads an unfinished bundle.
-        if (!mResourceWWWs.ContainsKey(path))
+        // download takes the else branch and waits for it; a failed download is made again.
+        if (!mResourceWWWs.ContainsKey(path) || !string.IsNullOrEmpty(mResourceWWWs[path].error))
         {
             // The version is the cache key; raising it forces a fresh download.
             WWW bundle = WWW.LoadFromCacheOrDownload(BundleManager.HttpPath + path, ver);
-            mResourceWWWs.Add(path, bundle);
+            mResourceWWWs[path] = bundle;
             yield return bundle;
 
             if (!string.IsNullOrEmpty(bundle.error))
             {
                 if (null != completeDel)
                 {
-                    // On error the callback gets null with an empty error string, and the failed
-                    // WWW stays in the map so later calls reuse it.
-                    completeDel(null, string.Empty);
+                    // On error the callback gets null with the download's error.
+                    completeDel(null, bundle.error);
                 }
                 yield break;
             }
@@ -63,6 +62,8 @@ public class DownloadMng : SingletonObject<DownloadMng>
         }
         else
         {
+            while (!mResourceWWWs[path].isDone)
+                yield return null;
             // A cached path whose asset name is not found gives null, and obj.name then throws.
             UnityEngine.Object obj = mResourceWWWs[path].assetBundle.LoadAsset(assetName);
             Debug.Log("obj::+" + obj.name);

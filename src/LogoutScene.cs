@@ -20,9 +20,9 @@ public class LogoutScene : SceneBase
         SingletonObject<RoleDataMng>.Instance.gRolePacksDic.Clear();
 
         AvatarUtils.equips.Clear();
-        // 36 slots for the part array; a new array replaces the old one, so holders of the old
+        // One slot per part mesh name; a new array replaces the old one, so holders of the old
         // reference keep stale values.
-        AvatarUtils.parts = new int[36];
+        AvatarUtils.parts = new int[AvatarUtils.parts.Length];
 
         SingletonObject<MessageMng>.Instance.SendMessage("OnLoadedEnd", "{\"sceneId:\": 10}");
     }

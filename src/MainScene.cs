@@ -30,7 +30,7 @@ public class MainScene : SceneBase {
     }
 
     void OnEnable() {
-        AvatarUtils.parts = new int[36];
+        AvatarUtils.parts = new int[AvatarUtils.parts.Length];
     }
 
     void Start() {

@@ -83,8 +83,8 @@ public class MainTest : MonoBehaviour
 
         mBody.AddComponent<RoleController>();
 
-        // Only the body bundle is unloaded; the material bundle stays loaded.
         bundle.assetBundle.Unload(false); 
+        matBundle.assetBundle.Unload(false);
 
     }
 

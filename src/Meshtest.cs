@@ -12,12 +12,14 @@ public class Meshtest : MonoBehaviour {
         List<CombineInstance> listCombine = new List<CombineInstance>();
         List<Material> listMat = new List<Material>();
         List<Transform> listTrans = new List<Transform>();
+        List<BoneWeight> listWeights = new List<BoneWeight>();
 
         for (int i = 0; i < gameObjects.Length; i++)
         {
              listMat.AddRange(gameObjects[i].materials);
-             // Bones are appended in child order, and the combine below keeps each sub-mesh's bone
-             // indices, so order matches that of the instances.
+             // Bones are appended in child order, so each mesh's bone indices move by the number of
+             // bones before it; the combine below keeps them as they are.
+             int boneOffset = listTrans.Count;
              listTrans.AddRange(gameObjects[i].bones);
 
              for (int j = 0; j < gameObjects[i].sharedMesh.subMeshCount; j++)
@@ -26,6 +28,15 @@ public class Meshtest : MonoBehaviour {
                  ci.mesh = gameObjects[i].sharedMesh;
                  ci.subMeshIndex = j;
                  listCombine.Add(ci);
+                 foreach (BoneWeight weight in gameObjects[i].sharedMesh.boneWeights)
+                 {
+                     BoneWeight moved = weight;
+                     moved.boneIndex0 += boneOffset;
+                     moved.boneIndex1 += boneOffset;
+                     moved.boneIndex2 += boneOffset;
+                     moved.boneIndex3 += boneOffset;
+                     listWeights.Add(moved);
+                 }
              }
         }
 
@@ -42,6 +53,7 @@ public class Meshtest : MonoBehaviour {
         mesh.rootBone = this.gameObject.transform;
         // mergeSubMeshes true gives one sub-mesh, which is why one material suffices.
         mesh.sharedMesh.CombineMeshes(listCombine.ToArray(), true, false);
+        mesh.sharedMesh.boneWeights = listWeights.ToArray();
 
 	
 	}

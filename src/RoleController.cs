@@ -25,8 +25,8 @@ public class RoleController : MonoBehaviour {
 	}
 	
 	void Awake() {
-		// The last controller to wake becomes the shared instance, and the idle timer in Update
-		// drives animation through it.
+		// The last controller to wake becomes the shared instance; the idle timer in Update
+		// animates each controller's own role.
 		_instance = this;
 		animator = GetComponent<Animator>();
 		audiosource = GetComponent<AudioSource>();
@@ -68,7 +68,7 @@ public class RoleController : MonoBehaviour {
 				
 				if(Instance != null)
 				{
-					Instance.PlayAnimRand();
+					PlayAnimRand();
 				}
 			}
 		}

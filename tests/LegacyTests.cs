@@ -1,3 +1,4 @@
+using System.Linq;
 using LantaVio.Core;
 using LantaVio.Message;
 using Newtonsoft.Json.Linq;
@@ -177,6 +178,7 @@ public class LegacyTests
             parts[i] = part.AddComponent<SkinnedMeshRenderer>();
             parts[i].materials = new[] { Resources.Load<Material>("Meshtest/material" + i) };
             parts[i].bones = new[] { part.transform };
+            parts[i].sharedMesh.boneWeights = new[] { new BoneWeight() };
         }
 
         model.AddComponent<Meshtest>();
@@ -184,6 +186,8 @@ public class LegacyTests
         SkinnedMeshRenderer merged = model.GetComponent<SkinnedMeshRenderer>();
         Assert.Equal(new[] { parts[0].sharedMaterial }, merged.materials);
         Assert.Equal(new[] { parts[0].transform, parts[1].transform }, merged.bones);
+        // The second part's weights point at its own bone, the second in the merged list.
+        Assert.Equal(new[] { 0, 1 }, merged.sharedMesh.boneWeights.Select(w => w.boneIndex0));
         Assert.Equal(1, merged.sharedMesh.subMeshCount);
         Object.Destroy(model);
     }

@@ -244,9 +244,61 @@ public class MainSceneTests : System.IDisposable
         Game.Receive("ReqScreenShotUnload", "{}");
         Assert.True(File.Exists(Path.Combine(shots, "_image_unload_.png")));
         Assert.Equal(sent, Game.Sent.Count);
-        Game.Receive("ReqScreenShot", "{}");
-        Assert.True(File.Exists(Path.Combine(shots, "_image_.png")));
+        // The app reads the file as soon as the answer comes.
+        bool writtenWhenAnswered = false;
+        System.Action<string, object[]> activity = EngineHost.CurrentActivity;
+        EngineHost.CurrentActivity = (method, args) =>
+        {
+            writtenWhenAnswered |= File.Exists(Path.Combine(shots, "_image_.png"));
+            activity(method, args);
+        };
+        try
+        {
+            Game.Receive("ReqScreenShot", "{}");
+        }
+        finally
+        {
+            EngineHost.CurrentActivity = activity;
+        }
+        Assert.True(writtenWhenAnswered);
         Assert.Equal("{\"path\": \"CaptureScreenshot/_image_.png\"}", Game.LastSent("RepScreenShot"));
+    }
+
+    [Fact]
+    public void APartRequestedTwiceWhileDownloadingReachesBothAndAFailedDownloadIsTriedAgain()
+    {
+        List<string> got = new List<string>();
+        DownloadMng.ResourceDelegate done = (obj, error) => got.Add(obj == null ? "none" : obj.name);
+        DownloadMng.Instance.mResourceWWWs.Clear();
+        DownloadMng.Instance.startload("Res/Part/hair79", 1, done);
+        DownloadMng.Instance.startload("Res/Part/hair79", 1, done);
+        EngineHost.RunSeconds(1);
+        Assert.Equal(new[] { "hair79", "hair79" }, got);
+
+        got.Clear();
+        DownloadMng.Instance.startload("Res/Part/no-such-part", 1, done);
+        EngineHost.RunSeconds(1);
+        DownloadMng.Instance.startload("Res/Part/no-such-part", 1, done);
+        EngineHost.RunSeconds(1);
+        Assert.Equal(new[] { "none", "none" }, got);
+    }
+
+    [Fact]
+    public void EachRoleControllerPlaysItsOwnIdleAnimation()
+    {
+        GameObject[] roles = { new GameObject("first"), new GameObject("second") };
+        foreach (GameObject role in roles)
+        {
+            role.AddComponent<Animator>();
+            role.AddComponent<RoleController>();
+        }
+        // The first random idle comes after 25 seconds.
+        EngineHost.RunSeconds(26);
+        foreach (GameObject role in roles)
+        {
+            Assert.InRange((int)Game.AnimatorParameter(role, "show"), 1, 5);
+            Object.Destroy(role);
+        }
     }
 
     [Fact]

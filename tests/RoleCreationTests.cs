@@ -136,9 +136,9 @@ public class RoleCreationTests
     {
         Game.Launch();
         AvatarUtils.equips.Clear();
-        AvatarUtils.parts = new int[36];
+        AvatarUtils.parts = new int[40];
         GameObject body = new GameObject("body");
-        foreach (string mesh in new[] { "crotch", "leg", "knee", "calf", "foot", "sole" })
+        foreach (string mesh in new[] { "crotch", "leg", "knee", "calf", "foot", "sole", "Lundercloth" })
         {
             new GameObject(mesh).transform.parent = body.transform;
         }
@@ -157,6 +157,13 @@ public class RoleCreationTests
         Assert.False(AvatarUtils.HasEquip(82));
         Assert.True(calf.activeSelf);
         Assert.False(body.transform.Find("foot").gameObject.activeSelf);
+
+        // The last part meshes (36 to 39) are counted as the others are.
+        AvatarUtils.SetAvatar(body, Part("trousers126"), 126, 17, new[] { "trousers126" }, new[] { 7, 36 });
+        Assert.True(AvatarUtils.HasEquip(126));
+        Assert.False(body.transform.Find("Lundercloth").gameObject.activeSelf);
+        AvatarUtils.ConpartsAvatar(new[] { 17 });
+        Assert.True(body.transform.Find("Lundercloth").gameObject.activeSelf);
         Object.Destroy(body);
     }
 

@@ -31,5 +31,15 @@ public class TableTests
         Assert.Equal(2, pool.GetPoolSize(typeof(Dic)));
         Assert.Contains("www.error::", log);
         Assert.Contains("LantaVio.Table.Dic ERROR!!! line 8", log);
+
+        // A download that gives no bundle falls back too.
+        pool = new TablePool();
+        string notABundle = Path.Combine(Game.DataPath, "not-a-bundle");
+        File.WriteAllText(notABundle, "not a bundle");
+        pool.bundlePath = "file://" + notABundle;
+        pool.bundlePathlocal = WriteBundle("{}, {}, {}, {}, {\"id\": 7, \"CN\": \"local\"}");
+        Game.Run(pool.Build());
+        Assert.True(pool.HasBuilt);
+        Assert.Equal("local", pool.GetDataByKey<Dic>(7).CN);
     }
 }

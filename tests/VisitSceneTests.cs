@@ -132,14 +132,15 @@ public class VisitSceneTests
     }
 
     [Fact]
-    public void DialogRoleInfoWithoutLeftPartsIsLoggedAndBuildsNothing()
+    public void DialogRoleInfoWithoutLeftPartsStillBuildsBothPlayers()
     {
         Game.Launch();
         Game.Receive("RepEnterScene", "{\"sceneId\":6}");
-        string log = Game.LogOf(() => Game.Receive("RepDialogRoleInfo", """{"leftId":1000010000,"leftParts":"","rightId":2000020000,"rightParts":"134"}"""));
-        Assert.Contains("FormatException", log);
-        Assert.Null(GameObject.Find("LeftRole"));
-        Assert.Null(GameObject.Find("RightRole"));
+        Game.Receive("RepDialogRoleInfo", """{"leftId":1000010000,"rightId":2000020000,"rightParts":"134"}""");
+        // The left player has no part to wait for, so its silhouette stays in its place.
+        Assert.True(Shown("jianyingleft"));
+        Assert.NotNull(GameObject.Find("RightRole/hair/hair134"));
+        Assert.False(Shown("jianyingright"));
     }
 
     [Fact]
@@ -201,7 +202,7 @@ public class VisitSceneTests
         Assert.Null(RoleDataMng.Instance.Firstlist);
         Assert.Empty(RoleDataMng.Instance.gRolePacksDic);
         Assert.Empty(AvatarUtils.equips);
-        Assert.Equal(new int[36], AvatarUtils.parts);
+        Assert.Equal(new int[40], AvatarUtils.parts);
         Assert.NotNull(GameObject.Find("girl(Clone)/hairY"));
         Assert.Equal("{\"sceneId:\": 10}", Game.LastSent("OnLoadedEnd"));
     }

@@ -32,7 +32,7 @@ namespace LantaVio {
         /// Per-part hide count: how many equipped items currently hide each body mesh. A body mesh
         /// is shown again only when its count drops back to zero.
         /// </summary>
-        public static int[] parts = new int[36];
+        public static int[] parts = new int[PartMeshName.Length];
         /// <summary>
         /// Keyed by slot position (partPos), so each slot holds at most one equipped item;
         /// Dictionary.Add throws if the key is already present.
@@ -56,12 +56,12 @@ namespace LantaVio {
         }
         
         /// <summary>
-        /// Linear search by exact name over the first 36 entries; returns -1 when nothing matches.
+        /// Linear search by exact name over the entries; returns -1 when nothing matches.
         /// </summary>
         private static int GetPartIndex(GameObject part)
         {
             int index = -1;
-            for (int i = 0; i < 36; i++)
+            for (int i = 0; i < PartMeshName.Length; i++)
             {
                 if (PartMeshName[i] == part.name)
                 {
@@ -167,7 +167,8 @@ namespace LantaVio {
                         GameObject child = new GameObject(name);
                         child.transform.parent = goNewPart.transform;
                         SkinnedMeshRenderer newRenderer = child.AddComponent<SkinnedMeshRenderer>();
-                        SkinnedMeshRenderer avatarRenderer = GetPart(goAvatarPart.transform, name).GetComponent<SkinnedMeshRenderer>();
+                        Transform avatarPart = GetPart(goAvatarPart.transform, name);
+                        SkinnedMeshRenderer avatarRenderer = null != avatarPart ? avatarPart.GetComponent<SkinnedMeshRenderer>() : null;
                         if (null != avatarRenderer)
                         {
                             newRenderer.sharedMesh = avatarRenderer.sharedMesh;
@@ -325,7 +326,8 @@ namespace LantaVio {
                         child.transform.parent = goNewPart.transform;
                         SkinnedMeshRenderer newRenderer = child.AddComponent<SkinnedMeshRenderer>();
                         Debug.Log("goAvatarPart:" + goAvatarPart.name);
-                        SkinnedMeshRenderer avatarRenderer = GetPart(goAvatarPart.transform, name).GetComponent<SkinnedMeshRenderer>();
+                        Transform avatarPart = GetPart(goAvatarPart.transform, name);
+                        SkinnedMeshRenderer avatarRenderer = null != avatarPart ? avatarPart.GetComponent<SkinnedMeshRenderer>() : null;
                         if (null != avatarRenderer)
                         {
                             Debug.Log("avatarRender:" + newRenderer.name);

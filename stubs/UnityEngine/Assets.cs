@@ -283,7 +283,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The data is read at once; the download counts as done DownloadFrames frames later, with progress rising to 1.</summary>
+    /// <summary>The data is read at once; the download counts as done DownloadFrames frames later, with progress rising to 1; assetBundle is null until then.</summary>
     public class WWW
     {
         private const int DownloadFrames = 2;
@@ -326,6 +326,7 @@ namespace UnityEngine
         {
             get
             {
+                if (!isDone) return null;
                 if (bundle == null && bytes != null) { bundle = AssetBundle.FromBytes(bytes); if (bundle != null) bundle.name = Path.GetFileName(url); }
                 return bundle;
             }

@@ -77,7 +77,24 @@ namespace UnityEngine
     public class Mesh : Object
     {
         public int subMeshCount { get; internal set; } = 1;
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices) { subMeshCount = mergeSubMeshes ? 1 : combine.Length; }
+        public BoneWeight[] boneWeights { get; set; } = new BoneWeight[0];
+
+        // Each instance brings its mesh's bone weights as they are: their bone indices are not moved.
+        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
+        {
+            subMeshCount = mergeSubMeshes ? 1 : combine.Length;
+            List<BoneWeight> weights = new List<BoneWeight>();
+            foreach (CombineInstance c in combine) weights.AddRange(c.mesh.boneWeights);
+            boneWeights = weights.ToArray();
+        }
+    }
+
+    public struct BoneWeight
+    {
+        public int boneIndex0 { get; set; }
+        public int boneIndex1 { get; set; }
+        public int boneIndex2 { get; set; }
+        public int boneIndex3 { get; set; }
     }
 
     public struct CombineInstance

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
@@ -45,10 +46,17 @@ namespace LantaVio.Message
             }
             string path = "CaptureScreenshot/" + "_image_.png";
             // The path is relative and the name is fixed, so each capture overwrites the last one.
-            // Unity writes the file at the end of the frame, so the reply below goes out before
-            // the file exists.
+            // Unity writes the file at the end of the frame, so the reply waits until it is there.
             Application.CaptureScreenshot(path);
             LogManager.Log("CaptureScreenshot: " + path, LogType.Normal);
+            MessageMng.Instance.StartCoroutine(SendScreenShotPath(path));
+        }
+
+        private static IEnumerator SendScreenShotPath(string path)
+        {
+            // Screen capture is written at the end of a frame, so the path is reported only after a
+            // short wait, as ARScene.Prin does.
+            yield return new WaitForSeconds(0.5f);
             // The JSON is built by hand. That works only because the path is a fixed literal with
             // no quotes or backslashes.
             MessageMng.Instance.SendMessage("RepScreenShot", "{\"path\": \"" + path + "\"}");
@@ -110,9 +118,8 @@ namespace LantaVio.Message
                 {
                     leftParts = obj["leftParts"].ToString();
                 }
-                // A missing or empty leftParts splits into one empty string. int.Parse then
-                // throws, the catch below logs it, and no players are created.
-                string[] partsStr = leftParts.Split(',');
+                // A missing or empty leftParts gives no parts.
+                string[] partsStr = leftParts.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 List<int> listPartsLeft = new List<int>();
                 for (int i = 0; i < partsStr.Length; i++)
                 {
@@ -160,7 +167,7 @@ namespace LantaVio.Message
                 {
                     rightParts = obj["rightParts"].ToString();
                 }
-                string[] partsStrRight = rightParts.Split(',');
+                string[] partsStrRight = rightParts.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 List<int> listPartsRight = new List<int>();
                 for (int i = 0; i < partsStrRight.Length; i++)
                 {

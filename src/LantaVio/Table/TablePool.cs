@@ -49,8 +49,9 @@ namespace LantaVio.Table
                 WWW www = new WWW(bundlePath);
                 yield return www;
 
-                // Any download error switches to the local copy; only that branch logs the error.
-                if (string.IsNullOrEmpty(www.error))
+                // Any download error, or a download that gives no bundle, switches to the local copy;
+                // only that branch logs the error.
+                if (string.IsNullOrEmpty(www.error) && null != www.assetBundle)
                 {
                     AssetBundle assets = www.assetBundle;
                     
