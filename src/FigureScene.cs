@@ -231,8 +231,8 @@ public class FigureScene : SceneBase
 	{
 		
 		int resId = 0;
-		// Ornament and shoe are only reloaded inside the hair check, so a hair value of -1 or a
-		// missing hair key also skips those two slots.
+		// Hair is reloaded when its value is set and not -1; ornament and shoe are checked on their
+		// own, as in LoadBody.
 		if (obj["hair"] != null && obj["hair"].ToString() !="-1")
 		{
 			if(int.TryParse(obj["hair"].ToString(), out resId) && resId > 0)
@@ -255,43 +255,43 @@ public class FigureScene : SceneBase
 				www.assetBundle.Unload(false);
 				UnityEngine.Resources.UnloadUnusedAssets();
 			}
-			
-			if (obj["ornament"] != null && obj["ornament"].ToString() != "-1" && int.TryParse(obj["ornament"].ToString(), out resId) && resId > 0)
-			{
-				LantaVio.Table.Res res = LantaVio.Core.Singleton<LantaVio.Table.TablePool>.Instance.GetDataByKey<LantaVio.Table.Res>(resId);
-				UnityEngine.WWW www = null;
-				if(resId==14001){
-					www=new UnityEngine.WWW(BundleManager.RawPath + res.path + ".assetbundle");
-				}else{
-					www = UnityEngine.WWW.LoadFromCacheOrDownload(BundleManager.HttpPath + res.path + ".assetbundle",1);
-				}
-				yield return www;
-				
-				if(!string.IsNullOrEmpty(www.error)){
-					yield break;
-				}
-				LantaVio.AvatarUtils.SetAvatar(mBody, www.assetBundle.mainAsset as UnityEngine.GameObject, resId, res.partType, res.meshName, res.parts);
-				www.assetBundle.Unload(false);
-			    UnityEngine.Resources.UnloadUnusedAssets();
+		}
+		
+		if (obj["ornament"] != null && obj["ornament"].ToString() != "-1" && int.TryParse(obj["ornament"].ToString(), out resId) && resId > 0)
+		{
+			LantaVio.Table.Res res = LantaVio.Core.Singleton<LantaVio.Table.TablePool>.Instance.GetDataByKey<LantaVio.Table.Res>(resId);
+			UnityEngine.WWW www = null;
+			if(resId==14001){
+				www=new UnityEngine.WWW(BundleManager.RawPath + res.path + ".assetbundle");
+			}else{
+				www = UnityEngine.WWW.LoadFromCacheOrDownload(BundleManager.HttpPath + res.path + ".assetbundle",1);
 			}
+			yield return www;
 			
-			if (obj["shoe"] != null && obj["shoe"].ToString() != "-1" && int.TryParse(obj["shoe"].ToString(), out resId) && resId > 0)
-			{
-				LantaVio.Table.Res res = LantaVio.Core.Singleton<LantaVio.Table.TablePool>.Instance.GetDataByKey<LantaVio.Table.Res>(resId);
-				UnityEngine.WWW www = null;
-				if(resId==15001){
-					www=new UnityEngine.WWW(BundleManager.RawPath + res.path + ".assetbundle");
-				}else{
-					www = UnityEngine.WWW.LoadFromCacheOrDownload(BundleManager.HttpPath + res.path + ".assetbundle",1);
-				}
-				yield return www;
-				if(!string.IsNullOrEmpty(www.error)){
-					yield break;
-				}
-				LantaVio.AvatarUtils.SetAvatar(mBody, www.assetBundle.mainAsset as UnityEngine.GameObject, resId, res.partType, res.meshName, res.parts);
-				www.assetBundle.Unload(false);
-				UnityEngine.Resources.UnloadUnusedAssets();
+			if(!string.IsNullOrEmpty(www.error)){
+				yield break;
 			}
+			LantaVio.AvatarUtils.SetAvatar(mBody, www.assetBundle.mainAsset as UnityEngine.GameObject, resId, res.partType, res.meshName, res.parts);
+			www.assetBundle.Unload(false);
+		    UnityEngine.Resources.UnloadUnusedAssets();
+		}
+		
+		if (obj["shoe"] != null && obj["shoe"].ToString() != "-1" && int.TryParse(obj["shoe"].ToString(), out resId) && resId > 0)
+		{
+			LantaVio.Table.Res res = LantaVio.Core.Singleton<LantaVio.Table.TablePool>.Instance.GetDataByKey<LantaVio.Table.Res>(resId);
+			UnityEngine.WWW www = null;
+			if(resId==15001){
+				www=new UnityEngine.WWW(BundleManager.RawPath + res.path + ".assetbundle");
+			}else{
+				www = UnityEngine.WWW.LoadFromCacheOrDownload(BundleManager.HttpPath + res.path + ".assetbundle",1);
+			}
+			yield return www;
+			if(!string.IsNullOrEmpty(www.error)){
+				yield break;
+			}
+			LantaVio.AvatarUtils.SetAvatar(mBody, www.assetBundle.mainAsset as UnityEngine.GameObject, resId, res.partType, res.meshName, res.parts);
+			www.assetBundle.Unload(false);
+			UnityEngine.Resources.UnloadUnusedAssets();
 		}
 		
 		if (obj["clothes"] != null && obj["clothes"].ToString() != "-1" && int.TryParse(obj["clothes"].ToString(), out resId) && resId > 0)
@@ -405,18 +405,17 @@ public class FigureScene : SceneBase
 		UnityEngine.Debug.Log(jggg.ToString());
 		UnityEngine.Debug.Log(Jobj.ToString());
 		// Each slot counts as unchanged when both sides are absent or -1, or when their strings
-		// match. A null Jobj slot paired with a non -1 equipped value falls through to the string
-		// comparison and dereferences null. A slot value that is not an integer makes the int cast
-		// throw.
-		if(((Jobj["hair"]==null||(int)Jobj["hair"]==-1)&&(int)jggg["hair"]==-1)|| Jobj["hair"].ToString()==jggg["hair"].ToString())
+		// match; a slot absent from Jobj matches no equipped value. A slot value that is not an
+		// integer makes the int cast throw.
+		if(((Jobj["hair"]==null||(int)Jobj["hair"]==-1)&&(int)jggg["hair"]==-1)|| (string)Jobj["hair"]==jggg["hair"].ToString())
 		{
-			if(((Jobj["ornament"]==null||(int)Jobj["ornament"]==-1)&&(int)jggg["ornament"]==-1)||Jobj["ornament"].ToString()==jggg["ornament"].ToString())
+			if(((Jobj["ornament"]==null||(int)Jobj["ornament"]==-1)&&(int)jggg["ornament"]==-1)||(string)Jobj["ornament"]==jggg["ornament"].ToString())
 			{
-				if(((Jobj["shoe"]==null||(int)Jobj["shoe"]==-1)&&(int)jggg["shoe"]==-1)||Jobj["shoe"].ToString()==jggg["shoe"].ToString())
+				if(((Jobj["shoe"]==null||(int)Jobj["shoe"]==-1)&&(int)jggg["shoe"]==-1)||(string)Jobj["shoe"]==jggg["shoe"].ToString())
 				{
-					if(((Jobj["clothes"]==null||(int)Jobj["clothes"]==-1)&&(int)jggg["clothes"]==-1)||Jobj["clothes"].ToString()==jggg["clothes"].ToString())
+					if(((Jobj["clothes"]==null||(int)Jobj["clothes"]==-1)&&(int)jggg["clothes"]==-1)||(string)Jobj["clothes"]==jggg["clothes"].ToString())
 					{
-						if(((Jobj["trousers"]==null||(int)Jobj["trousers"]==-1)&&(int)jggg["trousers"]==-1)||Jobj["trousers"].ToString()==jggg["trousers"].ToString())
+						if(((Jobj["trousers"]==null||(int)Jobj["trousers"]==-1)&&(int)jggg["trousers"]==-1)||(string)Jobj["trousers"]==jggg["trousers"].ToString())
 						{
 							ischange=false;
 						}

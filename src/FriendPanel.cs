@@ -287,13 +287,23 @@ public class FriendPanel : PanelBase
         Dic _NameDic = null;
         Dic _TitleDic = null;
         Dic _DescDic = null;
-        // These are declared outside the loop and never reset. An item without a name or
-        // description keeps the previous item's text, and a title-only item adds its title onto
-        // the earlier name.
+        // These are declared outside the loop and reset for each item, so an item without a name
+        // or description shows none.
         string _Name = string.Empty;
         string _Desc = string.Empty;
+        // A list built by an earlier tap is taken down first, so each tap shows one set of labels.
+        foreach (Transform child in grid_teach.transform)
+        {
+            Destroy(child.gameObject);
+        }
+        foreach (Transform child in grid.transform)
+        {
+            Destroy(child.gameObject);
+        }
         foreach (int resId in mEquipmentDic.Keys)
         {
+            _Name = string.Empty;
+            _Desc = string.Empty;
             goNum = NGUITools.AddChild(grid_teach.gameObject);
             NGUITools.SetActive(goNum, true);
             UILabel label_teach = goNum.AddComponent<UILabel>();

@@ -33,10 +33,10 @@ public class FriendScene : SceneBase
         if (null != panel)
         {
             panel.InitParts(parts);
+            // It is shown before the load starts, whose AddSpin finds the spin and icon only on an
+            // active panel.
+            panel.Show(true);
         }
-        // panel is null-checked for InitParts, but then Show is called unconditionally. It is shown
-        // before the load starts, whose AddSpin finds the spin and icon only on an active panel.
-        panel.Show(true);
         StartCoroutine(LoadFriendRole(resId,parts,iconPath,is3D,sex));
     }
     
@@ -173,6 +173,10 @@ public class FriendScene : SceneBase
 			tw.from=new UnityEngine.Vector3(0,1,5.0f);
 			tw.to=new UnityEngine.Vector3(0,1,4.4f);
 			tw.duration=0.5f;
+			if(!forward)
+			{
+				tw.PlayReverse();
+			}
 		}
 		else 
 		{
@@ -186,7 +190,7 @@ public class FriendScene : SceneBase
 			}
 		}
         // The camera tween is destroyed after 1 second. The next call therefore re-adds it from
-        // its initial state and does not play it.
+        // its initial state and plays it in the direction asked.
         UnityEngine.Object.Destroy(tw,1);
 
 	}

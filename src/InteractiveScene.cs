@@ -177,12 +177,13 @@ public class InteractiveScene : SceneBase
 
     /// <summary>
     /// The body is loaded only when no RoleController instance is alive, so repeated calls do not
-    /// stack a second avatar.
+    /// stack a second avatar; a call while the body is still downloading replaces that load.
     /// </summary>
     public void CreatePlayer(JObject obj)
     {
         if (null == RoleController.Instance || null == RoleController.Instance.gameObject)
         {
+            StopAllCoroutines();
             StartCoroutine(LoadBody(obj));
         }
     }

@@ -83,6 +83,7 @@ public class LoginScene : SceneBase
         yield return new WaitForSeconds(2f);
         Singleton<UIControl>.Instance.GetPanel<SelectPanel>("SelectPanel").ActiveDialog(true);
         dialog = string.Empty;
+        skipDialog = false;
         while (true)
         {
             dialog += mDialoggirl[dialog.Length];
@@ -95,8 +96,8 @@ public class LoginScene : SceneBase
             yield return new WaitForSeconds(0.1f);
         }
         Singleton<UIControl>.Instance.GetPanel<SelectPanel>("SelectPanel").SetDialogText(mDialoggirl);
-        // Flags are reset only after the whole sequence, so a skip during the first dialog is
-        // cleared before the second.
+        // The skip flag is cleared before the second and third dialogs, so a skip ends only the
+        // dialog it came in.
         Singleton<UIControl>.Instance.GetPanel<SelectPanel>("SelectPanel").SetNextActive();
         changeSex = false;
         skipDialog = false;

@@ -119,6 +119,10 @@ public class MainScene : SceneBase {
             spin.target = this.mBody.transform;
             spinhead.target = this.mBody.transform;
         }
+        // Without roleSex no body is built on a first call, so there is nothing to dress.
+        if (null == mBody) {
+            yield break;
+        }
         // Queues the bundle names for every requested part before any LoadPart call below, so the
         // downloads are known up front.
         AddBundleList(obj);
@@ -613,7 +617,7 @@ public class MainScene : SceneBase {
             }
         }
         if (obj.Property("ornament") != null) {
-            if (obj["ornament"].ToString() != "-1" && obj["ornament"] != null && obj["ornament"].ToString() != "0") {
+            if (obj["ornament"].ToString() != "-1" && obj["ornament"] != null && obj["ornament"].ToString() != "0" && obj["ornament"].ToString() != string.Empty) {
                 JObject jornament = new JObject();
                 JArray jornament_ = new JArray();
                 jornament_ = JArray.Parse(obj["ornament"].ToString());
@@ -771,7 +775,7 @@ public class MainScene : SceneBase {
             }
         }
         if (obj.Property("ornament") != null) {
-            if (obj["ornament"].ToString() != "-1" && obj["ornament"] != null && obj["ornament"].ToString() != "0") {
+            if (obj["ornament"].ToString() != "-1" && obj["ornament"] != null && obj["ornament"].ToString() != "0" && obj["ornament"].ToString() != string.Empty) {
                 JObject jornament = new JObject();
                 JArray jornament_ = new JArray();
                 jornament_ = JArray.Parse(obj["ornament"].ToString());

@@ -108,7 +108,7 @@ public class PicturePanel : PanelBase
         camera.targetTexture = null;
         RenderTexture.active = null;
         Destroy(rt);
-        byte[] data = screenShot.EncodeToJPG();
+        byte[] data = screenShot.EncodeToPNG();
         System.IO.File.WriteAllBytes(path + filename, data);
         Debug.Log(string.Format("截屏了一张照片: {0}", filename));
         return screenShot;

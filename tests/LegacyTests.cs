@@ -1,4 +1,5 @@
 using System.Linq;
+using LantaVio;
 using LantaVio.Core;
 using LantaVio.Message;
 using Newtonsoft.Json.Linq;
@@ -32,7 +33,10 @@ public class LegacyTests
         OpenLevel("InteractiveScene");
         Assert.Equal("{\"sceneId:\": 5}", Game.LastSent("OnLoadedEnd"));
 
+        // Sent again while the body downloads: one body is built.
+        MessageMng.Instance.OnMessageRecieved("{\"RepSavePlayerModel\": {" + Outfit + "}}");
         Game.Receive("RepSavePlayerModel", "{" + Outfit + ",\"lv\":3}");
+        Assert.Single(EngineHost.Roots(), root => root.name == "girl(Clone)");
         GameObject body = GameObject.Find("girl(Clone)");
         Assert.NotNull(body.GetComponent<RoleController>());
         Assert.Equal("girl(Clone)", MaterialOf(body, "head"));
@@ -80,6 +84,11 @@ public class LegacyTests
         scene.RoleCreat();
         Assert.False(scene.ischange);
         Assert.Equal(saves, Game.CountSent("ReqSavePlayerModel"));
+        // The loaded outfit names no ornament, so a worn one is a change.
+        AvatarUtils.equips[18] = new AvatarUtils.EquipInfo { resId = 14001, meshes = new System.Collections.Generic.List<GameObject>() };
+        scene.Check();
+        Assert.True(scene.ischange);
+        AvatarUtils.equips.Remove(18);
 
         // Hair 134 has no bundle where the re-dress looks: the loading stops, the cloth stays on
         // and the old outfit is still the one compared.
@@ -99,6 +108,11 @@ public class LegacyTests
         Assert.Equal(12001, (int)saved["clothes"]);
         Assert.Equal(11001, (int)saved["hair"]);
         Assert.Equal(-1, (int)saved["shoe"]);
+
+        // With no hair the shoes still load.
+        scene.CreatePlayer(JObject.Parse("{\"roleSex\":\"0\",\"hair\":-1,\"shoe\":15001}"));
+        EngineHost.RunSeconds(2);
+        Assert.NotNull(GameObject.Find("girl(Clone)/shoes/shoes15001"));
     }
 
     [Fact]

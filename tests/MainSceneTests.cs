@@ -93,6 +93,20 @@ public class MainSceneTests : System.IDisposable
     }
 
     [Fact]
+    public void AModelWithoutRoleSexOrWithAnEmptyOrnamentDressesWhatItNames()
+    {
+        EnterMainScene();
+        // No roleSex on a first call: no body is built, and nothing is left half done.
+        Assert.DoesNotContain("Exception", Game.LogOf(() => Game.Receive("RepSavePlayerModel", "{\"hair\":79}")));
+        Game.Receive("RepSavePlayerModel", "{\"roleSex\":1,\"hair\":79,\"ornament\":\"\"}");
+        Assert.NotNull(GameObject.Find("girl(Clone)/hair/hair79"));
+        int packRequests = Game.CountSent("ReqCheakPacks");
+        Game.Receive("RepSavePlayerModel", "{\"roleSex\":1,\"hair\":90,\"ornament\":\"\"}");
+        Assert.NotNull(GameObject.Find("girl(Clone)/hair/hair90"));
+        Assert.Equal(packRequests + 1, Game.CountSent("ReqCheakPacks"));
+    }
+
+    [Fact]
     public void MainPanelButtonsSendTheirRequestsAnimateSwitchPanelsAndKeepTheBackground()
     {
         MainScene scene = EnterMainScene();

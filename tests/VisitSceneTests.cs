@@ -52,6 +52,13 @@ public class VisitSceneTests
         Assert.Equal("2", Game.LastSent("ReqReadConomic"));
 
         Game.Click(Panel + "Part/RingsBtn");
+        Game.Click(Panel + "Part/RingsBtn");
+        int labels = 0;
+        foreach (Transform label in GameObject.Find(Panel + "Intro/EquipmentScrollView/Grid").transform)
+        {
+            labels++;
+        }
+        Assert.Equal(2, labels);
         Assert.Equal("发卡\n好友系列", Text(Panel + "Intro/EquipmentScrollView/Grid/141"));
         Assert.Equal("项链\n新手系列·她", Text(Panel + "Intro/EquipmentScrollView/Grid/81"));
         Game.Click(Panel + "Intro/TitleBtn");
@@ -60,6 +67,12 @@ public class VisitSceneTests
         Assert.Equal("好友送的发卡。", Text(Panel + "Intro/Scroll View/Desc"));
         Game.Click(Panel + "Intro/DescBtn");
         Assert.Equal("3", Game.LastSent("ReqReadConomic"));
+
+        // The camera came in when the friend loaded; played back later, it goes out again.
+        Assert.Equal(4.4f, Camera.main.transform.position.z, 3);
+        ((FriendScene)SceneBase.Instance).PlayTweenMain(false);
+        EngineHost.RunSeconds(1);
+        Assert.Equal(5f, Camera.main.transform.position.z, 3);
 
         int backs = Game.CountSent("ReqEnterScene");
         Game.Click(Panel + "BackBtn");
@@ -100,6 +113,11 @@ public class VisitSceneTests
         Assert.True(Shown("jianying"));
         Assert.Equal("jianying0", GameObject.Find("jianying").GetComponent<MeshRenderer>().material.name);
         Assert.Null(GameObject.Find("FriendRole"));
+
+        // Without its panel the friend is still built.
+        UIControl.Instance.UnLoadPanel("FriendPanel");
+        Game.Receive("RepFriendInfo", """{"resId":1000010000,"parts":"90","iconPath":"","sex":"1","is3D":"1"}""");
+        Assert.NotNull(GameObject.Find("FriendRole/hair/hair90"));
     }
 
     [Fact]

@@ -37,15 +37,14 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        // A blank 1x1 baseline JPEG (white).
-        private static readonly byte[] Jpeg = System.Convert.FromBase64String(
-            "/9j/2wBDAAEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQH/wAALCAABAAEBAREA" +
-            "/8QAFAABAAAAAAAAAAAAAAAAAAAACv/EABQQAQAAAAAAAAAAAAAAAAAAAAD/2gAIAQEAAD8Afw//2Q==");
+        // A blank 1x1 PNG (the screenshots' too).
+        internal static readonly byte[] Png = System.Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGP4DwABAQEAsTj2FAAAAABJRU5ErkJggg==");
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) { }
         public void ReadPixels(Rect source, int destX, int destY) { }
         public void Apply() { }
-        public byte[] EncodeToJPG() { return (byte[])Jpeg.Clone(); }
+        public byte[] EncodeToPNG() { return (byte[])Png.Clone(); }
     }
 
     public class RenderTexture : Texture

@@ -289,7 +289,7 @@ namespace UnityEngine
                 {
                     string path = Path.Combine(Application.persistentDataPath, shot);
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
-                    File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAAAAAA6fptVAAAACklEQVR4nGP4DwABAQEAsTj2FAAAAABJRU5ErkJggg=="));
+                    File.WriteAllBytes(path, Texture2D.Png);
                 }
                 screenshots.Clear();
                 for (int guard = 0; guard < 100; guard++)
