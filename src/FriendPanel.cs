@@ -166,9 +166,16 @@ public class FriendPanel : PanelBase
                 Res _res = Singleton<TablePool>.Instance.GetDataByKey<Res>(resId);
                 switch (_res.partType)
                 {
+                    // The slots group part types as the saved model does (MainScene.Check).
                     case 15:
-                    case 16: cloth1Id = resId; cloth1cId = _res.cid; break;
-                    case 17: cloth2Id = resId; cloth2cId = _res.cid; break;
+                    case 16:
+                    case 32:
+                    case 33:
+                    case 37:
+                    case 38:
+                    case 39: cloth1Id = resId; cloth1cId = _res.cid; break;
+                    case 17:
+                    case 36: cloth2Id = resId; cloth2cId = _res.cid; break;
                     case 14: hairId = resId; haircId = _res.cid; break;
                     // All accessory types share one dictionary. A resId that appears twice in
                     // parts throws ArgumentException here.
@@ -185,7 +192,8 @@ public class FriendPanel : PanelBase
                     case 30: mEquipmentDic.Add(resId, _res.cid); break;
                     case 31: mEquipmentDic.Add(resId, _res.cid); break;
                     case 35: mEquipmentDic.Add(resId, _res.cid); break;
-                    case 19: shoesId = resId; shoescId = _res.cid; break;
+                    case 19:
+                    case 34: shoesId = resId; shoescId = _res.cid; break;
                     default: break;
                 }
             }

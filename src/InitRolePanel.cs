@@ -103,7 +103,8 @@ public class InitRolePanel : PanelBase
             PlayerPrefs.DeleteAll();
 			SpinWithMouse spinWithMouse = base.AddSubObject<SpinWithMouse>("SpinBtn");
 			// Part type 14 is pre-filled with the default hair for each sex (90 or 134), which
-			// matches the first id in InitHairList.
+			// matches the first id in InitHairList; a new role starts with nothing else picked.
+			hasClickedDic.Clear();
 			if (((LoginScene)SceneBase.Instance).sex == 1)
 			{
 				hasClickedDic[14] = 90;

@@ -129,6 +129,13 @@ public class RoleCreationTests
         Assert.Equal("seen", Game.TagState(Grid + "shoes_00_128"));
         Assert.Equal("N标记", Game.TagState(Grid + "shoes_01_133"));
         Assert.Equal(127, AvatarUtils.equips[14].resId);
+
+        // The next user, after a logout, starts with none of these picks.
+        Game.Click(Init + "Part/DressBtn");
+        Game.Click(Grid + "cloth_00_129");
+        CreateRole(false);
+        Game.Click(Init + "Part/DressBtn");
+        Assert.Equal("N标记", Game.TagState(Grid + "cloth_00_129"));
     }
 
     [Fact]

@@ -113,8 +113,20 @@ public class VisitSceneTests
         Assert.True(Shown("jianying"));
         Assert.Equal("jianying0", GameObject.Find("jianying").GetComponent<MeshRenderer>().material.name);
         Assert.Null(GameObject.Find("FriendRole"));
+    }
+
+    [Fact]
+    public void AGirlFriendsTopShowsUnderDressAndAFriendIsBuiltWithoutThePanel()
+    {
+        Game.Launch();
+        // A girl's top shows under Dress, as her saved model files it.
+        Game.Receive("RepEnterScene", "{\"sceneId\":7}");
+        Game.Receive("RepFriendInfo", """{"resId":1000010000,"parts":"90,92","iconPath":"","sex":"1","is3D":"1"}""");
+        Game.Click(Panel + "Part/DressBtn", 0.5f);
+        Assert.Equal("白色上衣\n新手系列·她", Text(Panel + "Intro/Title"));
 
         // Without its panel the friend is still built.
+        Game.Receive("RepEnterScene", "{\"sceneId\":7}");
         UIControl.Instance.UnLoadPanel("FriendPanel");
         Game.Receive("RepFriendInfo", """{"resId":1000010000,"parts":"90","iconPath":"","sex":"1","is3D":"1"}""");
         Assert.NotNull(GameObject.Find("FriendRole/hair/hair90"));
@@ -150,11 +162,11 @@ public class VisitSceneTests
     }
 
     [Fact]
-    public void DialogRoleInfoWithoutLeftPartsStillBuildsBothPlayers()
+    public void DialogRoleInfoWithoutLeftPartsOrOrnamentsStillBuildsBothPlayers()
     {
         Game.Launch();
         Game.Receive("RepEnterScene", "{\"sceneId\":6}");
-        Game.Receive("RepDialogRoleInfo", """{"leftId":1000010000,"rightId":2000020000,"rightParts":"134"}""");
+        Game.Receive("RepDialogRoleInfo", """{"leftId":1000010000,"leftornament":"","rightId":2000020000,"rightParts":"134"}""");
         // The left player has no part to wait for, so its silhouette stays in its place.
         Assert.True(Shown("jianyingleft"));
         Assert.NotNull(GameObject.Find("RightRole/hair/hair134"));

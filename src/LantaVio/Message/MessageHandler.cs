@@ -132,7 +132,7 @@ namespace LantaVio.Message
                 // The ornament value is a JSON array of objects. Each object is expected to hold
                 // one key from "201" to "211" (j < 212 gives 11 slots). The first key found ends
                 // the scan even when its id is not positive.
-                if (obj.Property("leftornament") != null)                //自定义饰品
+                if (obj.Property("leftornament") != null && obj["leftornament"].ToString() != string.Empty)                //自定义饰品
                 {
                     string leftpackItemsStr = obj["leftornament"].ToString();
                     // If the field is a JSON string, ToString returns its raw text. If it is an
@@ -176,7 +176,7 @@ namespace LantaVio.Message
                         listPartsRight.Add(int.Parse(partsStrRight[i]));
                     }
                 }
-                if (obj.Property("rightornament") != null)                //自定义饰品
+                if (obj.Property("rightornament") != null && obj["rightornament"].ToString() != string.Empty)                //自定义饰品
                 {
                     string rightpackItemsStr = obj["rightornament"].ToString();
                     JArray jsonListPackItems = (JArray)JsonConvert.DeserializeObject(rightpackItemsStr);
@@ -310,7 +310,7 @@ namespace LantaVio.Message
                     }
                 }
 
-                if (obj.Property("friendornament") != null)                    //自定义饰品
+                if (obj.Property("friendornament") != null && obj["friendornament"].ToString() != string.Empty)                    //自定义饰品
                 {
                     string packItemsStr = obj["friendornament"].ToString();
                     JArray jsonListPackItems = (JArray)JsonConvert.DeserializeObject(packItemsStr);
@@ -497,7 +497,7 @@ namespace LantaVio.Message
                     }
                 }
 
-                if (obj.Property("roomroleornament") != null)                    //自定义饰品
+                if (obj.Property("roomroleornament") != null && obj["roomroleornament"].ToString() != string.Empty)                    //自定义饰品
                 {
                     string packItemsStr = obj["roomroleornament"].ToString();
                     JArray jsonListPackItems = (JArray)JsonConvert.DeserializeObject(packItemsStr);
